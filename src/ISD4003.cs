@@ -630,10 +630,11 @@ namespace ISD4003
 					a = "Your COM port is invalid. Please edit or try another port!";
 					Interaction.MsgBox(a, MsgBoxStyle.OkOnly);
 					ProjectData.ClearProjectError();
+					// With no port open, the timer stops and the status bar shows None again.
+					tmrUART.Enabled = false;
+					TSCOM.Text = "None";
 					return;
 				}
-				// The timer is enabled only after a successful Open. When Open fails, earlier
-				// timer state is left as it was.
 				tmrUART.Enabled = true;
 			}
 		}
@@ -647,8 +648,7 @@ namespace ISD4003
 			string a;
 			TSCOM.Text = cmbCOM.Text;
 			// Every send handler checks TSCOM for "None" to decide whether a port was chosen.
-			// TSCOM is also set before Open, so a port that failed to open still passes that
-			// check.
+			// TSCOM is set before Open and back to "None" when Open fails.
 			if (TSCOM.Text == "None")
 				return;
 			SerialPort1.Close();
@@ -663,6 +663,8 @@ namespace ISD4003
                 a = "Your COM port is invalid. Please edit or try another port!";
 				Interaction.MsgBox(a, MsgBoxStyle.OkOnly);
                 ProjectData.ClearProjectError();
+				tmrUART.Enabled = false;
+				TSCOM.Text = "None";
 				return;
 			}
 			tmrUART.Enabled = true;
@@ -799,6 +801,9 @@ namespace ISD4003
 				Interaction.MsgBox("You must first select a COM port!", Constants.vbExclamation);
 			else
 			{
+				// With no file chosen, the board is sent nothing.
+				if (cmbFiles.Text == "")
+					return;
 				statbuffer = "";
 				replytimer = 0;
 				RxStr = "";
@@ -813,10 +818,6 @@ namespace ISD4003
                     if (RxStr.Length > 0)
                         return;
                 }
-				// An empty file box ends the method here, after R has already been sent and no S
-				// follows it.
-				if (cmbFiles.Text == "")
-					return;
 				AxWindowsMediaPlayer1.URL = cmbFiles.Text;
 				statbuffer = statbuffer + "\r\nRecording: " + cmbFiles.Text + " to address " + txtREC.Text;
 				txtStatus.Text = statbuffer;

@@ -41,7 +41,7 @@ namespace ISD4003.Tests
 		}
 
 		[Fact]
-		public void TypingThePort_OpensIt_AndABadName_AnswersInvalid()
+		public void TypingThePort_OpensIt_AndABadName_AnswersInvalid_AndTheProgramGoesOnWithNoPort()
 		{
 			using (var board = new Board())
 				Ui.Run(form =>
@@ -53,7 +53,27 @@ namespace ISD4003.Tests
 					var message = Ui.NextMessage();
 					TypeAndEnter(form, "/dev/no-such-port");
 					Assert.Equal(Invalid, message());
+					Ui.WaitFor(() => false, 0.6);
+					Assert.False(form.SerialPort1.IsOpen);
+					Assert.Equal("None", form.TSCOM.Text);
 				});
+		}
+
+		[Fact]
+		public void APickedPortThatFailsToOpen_LeavesNoPortChosen()
+		{
+			Ui.Run(form =>
+			{
+				form.cmbCOM.Items.Add("/dev/no-such-port");
+				var message = Ui.NextMessage();
+				Pick(form, "/dev/no-such-port");
+				Assert.Equal(Invalid, message());
+				Assert.Equal("None", form.TSCOM.Text);
+
+				message = Ui.NextMessage();
+				form.btnPlay.PerformClick();
+				Assert.Equal(NoPort, message());
+			});
 		}
 
 		[Fact]
@@ -131,6 +151,23 @@ namespace ISD4003.Tests
 					form.btnPlay.PerformClick();
 					Ui.WaitFor(() => form.txtStatus.Text != "");
 					Assert.Equal("-OK-", form.txtStatus.Text);
+				});
+		}
+
+		[Fact]
+		public void Rec_WithNoFileChosen_LeavesTheBoardIdle()
+		{
+			string file = Ui.Wav("rec", 1);
+			using (new Board())
+				Ui.Run(form =>
+				{
+					Pick(form, Board.Link);
+					form.txtREC.Text = "";
+					form.btnREC.PerformClick();
+					form.txtREC.Text = "0";
+					form.cmbFiles.Text = file;
+					form.btnREC.PerformClick();
+					Assert.EndsWith("Done!", form.txtStatus.Text);
 				});
 		}
 	}
