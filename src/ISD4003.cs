@@ -627,12 +627,13 @@ namespace ISD4003
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
+					// With no port open, the timer stops before the box shows, and the status bar
+					// shows None again.
+					tmrUART.Enabled = false;
+					TSCOM.Text = "None";
 					a = "Your COM port is invalid. Please edit or try another port!";
 					Interaction.MsgBox(a, MsgBoxStyle.OkOnly);
 					ProjectData.ClearProjectError();
-					// With no port open, the timer stops and the status bar shows None again.
-					tmrUART.Enabled = false;
-					TSCOM.Text = "None";
 					return;
 				}
 				tmrUART.Enabled = true;
@@ -660,11 +661,11 @@ namespace ISD4003
 			catch (Exception ex)
 			{
                 ProjectData.SetProjectError(ex);
+				tmrUART.Enabled = false;
+				TSCOM.Text = "None";
                 a = "Your COM port is invalid. Please edit or try another port!";
 				Interaction.MsgBox(a, MsgBoxStyle.OkOnly);
                 ProjectData.ClearProjectError();
-				tmrUART.Enabled = false;
-				TSCOM.Text = "None";
 				return;
 			}
 			tmrUART.Enabled = true;

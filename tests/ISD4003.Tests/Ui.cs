@@ -31,7 +31,7 @@ namespace ISD4003.Tests
 					try { job(form); }
 					catch (Exception ex) { error = error ?? ex; }
 					form.SerialPort1.Close();
-					form.Close();
+					Application.ExitThread();
 				};
 				Application.Run(form);
 				Application.ThreadException -= caught;
@@ -58,12 +58,13 @@ namespace ISD4003.Tests
 			timer.Start();
 		}
 
-		/// <summary>Closes the next message box; the returned function gives its text, or null while none was shown.</summary>
+		/// <summary>Closes the next message box after half a second, as a user who reads it; the returned function gives its text, or null while none was shown.</summary>
 		internal static Func<string> NextMessage()
 		{
 			string text = null;
 			OnNextDialog(box =>
 			{
+				WaitFor(() => false, 0.5);
 				text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
 				((Button)box.AcceptButton).PerformClick();
 			});
