@@ -26,7 +26,6 @@ namespace AxWMPLib
 		private static readonly TimeSpan Transition = TimeSpan.FromMilliseconds(100);
 		private readonly Stopwatch clock = new Stopwatch();
 		private TimeSpan length;
-		private string url = "";
 
 		public AxHost.State OcxState { get; set; }
 
@@ -37,10 +36,8 @@ namespace AxWMPLib
 		/// <summary>Setting it starts playing that file; a file that is not a readable WAV does not play.</summary>
 		public string URL
 		{
-			get { return url; }
 			set
 			{
-				url = value;
 				clock.Reset();
 				length = WavLength(value);
 				if (length > TimeSpan.Zero)

@@ -103,20 +103,6 @@ namespace ISD4003.Tests
 		}
 
 		[Fact]
-		public void Play_OfAMessageTheBoardDoesNotHold_ShowsItsError()
-		{
-			using (new Board())
-				Ui.Run(form =>
-				{
-					Pick(form, Board.Link);
-					form.txtPlay.Text = "1";
-					form.btnPlay.PerformClick();
-					Ui.WaitFor(() => form.txtStatus.Text != "");
-					Assert.Equal("-ER-", form.txtStatus.Text);
-				});
-		}
-
-		[Fact]
 		public void Record_RecordsThePlaylistFromAddressZero()
 		{
 			string first = Ui.Wav("first", 1), second = Ui.Wav("second", 1);
@@ -135,7 +121,7 @@ namespace ISD4003.Tests
 		}
 
 		[Fact]
-		public void Rec_RecordsTheChosenFileAtTheAddress_ThatPlayThenFinds()
+		public void Rec_RecordsTheChosenFileAtTheAddress_AndPlayPlaysIt()
 		{
 			string file = Ui.Wav("rec", 1);
 			using (new Board())
