@@ -595,8 +595,8 @@ namespace ISD4003
 
 		private string RxStr;
 		/// <summary>
-		/// Counts timer ticks and is used as a coarse timeout. btnREC_Click resets it to zero; it
-		/// is never reset anywhere else.
+		/// Counts timer ticks and is used as a coarse timeout. btnREC_Click and each wait for an OK
+		/// reply reset it to zero.
 		/// </summary>
 		private int replytimer;
 
@@ -702,11 +702,19 @@ namespace ISD4003
 			txbuffer = "\u0002X\u0003";
 			txpending = true;
 			VRready = false;
-			// Busy-waits on DoEvents until the timer has sent the X command and seen an OK reply.
-			// If the board never answers, this loop never ends and the Record button stays
-			// disabled.
-			while (!(VRready == true))
+			// Busy-waits on DoEvents until the timer has sent the X command and seen an OK reply,
+			// for about five seconds (25 ticks) at most. If the board never answers, recording ends
+			// there and the Record button is enabled again.
+			replytimer = 0;
+			while (!(VRready == true) && replytimer < 25)
 				Application.DoEvents();
+			if (VRready == false)
+			{
+				statbuffer = statbuffer + "\r\nNo answer from the board!";
+				txtStatus.Text = statbuffer;
+				btnRecord.Enabled = true;
+				return;
+			}
 			// The loop is 1-based and indexes Items[i - 1], so it covers indexes 0 through
 			// Count-1. With an empty playlist the body never runs and only "Done!" is appended.
 			for (int i = 1, loopTo = cmbFiles.Items.Count; i <= loopTo; i++)
@@ -740,8 +748,16 @@ namespace ISD4003
 				// earlier R cannot satisfy the wait below.
 				SerialPort1.Write("\u0002S\u0003");
 				VRready = false;
-				while (!(VRready == true))
+				replytimer = 0;
+				while (!(VRready == true) && replytimer < 25)
 					Application.DoEvents();
+				if (VRready == false)
+				{
+					statbuffer = statbuffer + "\r\nNo answer from the board!";
+					txtStatus.Text = statbuffer;
+					btnRecord.Enabled = true;
+					return;
+				}
 			}
 			statbuffer = statbuffer + "\r\nDone!";
 			txtStatus.Text = statbuffer;
@@ -828,8 +844,15 @@ namespace ISD4003
 					Application.DoEvents();
 				SerialPort1.Write("\u0002S\u0003");
 				VRready = false;
-				while (!(VRready == true))
+				replytimer = 0;
+				while (!(VRready == true) && replytimer < 25)
 					Application.DoEvents();
+				if (VRready == false)
+				{
+					statbuffer = statbuffer + "\r\nNo answer from the board!";
+					txtStatus.Text = statbuffer;
+					return;
+				}
 				statbuffer = statbuffer + "\r\nDone!";
 				txtStatus.Text = statbuffer;
 			}

@@ -141,6 +141,27 @@ namespace ISD4003.Tests
 		}
 
 		[Fact]
+		public void RecordAndRec_WithASilentBoard_EndWithNoAnswer()
+		{
+			string file = Ui.Wav("silent", 1);
+			using (var board = new Board())
+				Ui.Run(form =>
+				{
+					Pick(form, Board.Link);
+					board.Silence();
+					form.cmbFiles.Items.Add(file);
+					form.btnRecord.PerformClick();
+					Assert.Equal("\r\nNo answer from the board!", form.txtStatus.Text);
+					Assert.True(form.btnRecord.Enabled);
+
+					form.txtREC.Text = "1";
+					form.cmbFiles.Text = file;
+					form.btnREC.PerformClick();
+					Assert.EndsWith(file + " to address 1\r\nNo answer from the board!", form.txtStatus.Text);
+				});
+		}
+
+		[Fact]
 		public void Rec_WithNoFileChosen_LeavesTheBoardIdle()
 		{
 			string file = Ui.Wav("rec", 1);

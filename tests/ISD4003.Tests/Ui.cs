@@ -138,8 +138,14 @@ namespace ISD4003.Tests
 			Path = process.StandardOutput.ReadLine();
 		}
 
+		internal void Silence()
+		{
+			Process.Start("kill", "-STOP " + process.Id).WaitForExit();
+		}
+
 		public void Dispose()
 		{
+			Process.Start("kill", "-CONT " + process.Id).WaitForExit();
 			Process.Start("kill", process.Id.ToString()).WaitForExit();
 			process.WaitForExit();
 		}
