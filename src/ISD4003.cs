@@ -38,7 +38,7 @@ namespace ISD4003
 		[System.Diagnostics.DebuggerNonUserCode()]
 		public ISD4003()
 		{
-			Load += new System.EventHandler(Form1_Load);
+			Load += new System.EventHandler(ISD4003_Load);
 			InitializeComponent();
 		}
 		
@@ -379,13 +379,13 @@ namespace ISD4003
             {
                 if (withEventsField_btnRecord != null)
                 {
-                    withEventsField_btnRecord.Click -= Button1_Click;
+                    withEventsField_btnRecord.Click -= btnRecord_Click;
                 }
 
                 withEventsField_btnRecord = value;
                 if (withEventsField_btnRecord != null)
                 {
-                    withEventsField_btnRecord.Click += Button1_Click;
+                    withEventsField_btnRecord.Click += btnRecord_Click;
                 }
             }
         }
@@ -601,7 +601,7 @@ namespace ISD4003
 		private int replytimer;
 
 
-		private void Form1_Load(object sender, System.EventArgs e)
+		private void ISD4003_Load(object sender, System.EventArgs e)
 		{
 			foreach (string s in My.MyProject.Computer.Ports.SerialPortNames)
 				cmbCOM.Items.Add(s);
@@ -690,7 +690,7 @@ namespace ISD4003
 		/// three-file list reports addresses 0, 1 and 2. The X command is sent once before the
 		/// loop, then each file gets R, playback, and S.
 		/// </summary>
-		private void Button1_Click(object sender, System.EventArgs e)
+		private void btnRecord_Click(object sender, System.EventArgs e)
 		{
 			if (TSCOM.Text == "None")
 			{
