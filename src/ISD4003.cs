@@ -614,7 +614,6 @@ namespace ISD4003
 		/// </summary>
 		private void cmbCOM_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			string a;
 			if (e.KeyChar == '\r')
 			{
 				TSCOM.Text = cmbCOM.Text;
@@ -631,8 +630,7 @@ namespace ISD4003
 					// shows None again.
 					tmrUART.Enabled = false;
 					TSCOM.Text = "None";
-					a = "Your COM port is invalid. Please edit or try another port!";
-					Interaction.MsgBox(a, MsgBoxStyle.OkOnly);
+					Interaction.MsgBox("Your COM port is invalid. Please edit or try another port!", MsgBoxStyle.OkOnly);
 					ProjectData.ClearProjectError();
 					return;
 				}
@@ -646,7 +644,6 @@ namespace ISD4003
 		/// </summary>
 		private void cmbCOM_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			string a;
 			TSCOM.Text = cmbCOM.Text;
 			// Every send handler checks TSCOM for "None" to decide whether a port was chosen.
 			// TSCOM is set before Open and back to "None" when Open fails.
@@ -663,8 +660,7 @@ namespace ISD4003
                 ProjectData.SetProjectError(ex);
 				tmrUART.Enabled = false;
 				TSCOM.Text = "None";
-                a = "Your COM port is invalid. Please edit or try another port!";
-				Interaction.MsgBox(a, MsgBoxStyle.OkOnly);
+				Interaction.MsgBox("Your COM port is invalid. Please edit or try another port!", MsgBoxStyle.OkOnly);
                 ProjectData.ClearProjectError();
 				return;
 			}
