@@ -645,7 +645,7 @@ namespace ISD4003
 		private void cmbCOM_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			TSCOM.Text = cmbCOM.Text;
-			// Every send handler checks TSCOM for "None" to decide whether a port was chosen.
+			// Record, PLAY and REC check TSCOM for "None" to decide whether a port was chosen.
 			// TSCOM is set before Open and back to "None" when Open fails.
 			if (TSCOM.Text == "None")
 				return;
@@ -804,7 +804,7 @@ namespace ISD4003
 		}
 
 		/// <summary>
-		/// Sends R with the text from txREC, then waits about five timer ticks (roughly one second
+		/// Sends R with the text from txtREC, then waits about five timer ticks (roughly one second
 		/// at 200 ms). Any reply in that time ends the method without playing anything. Only
 		/// silence leads on to playback and the stop command.
 		/// </summary>
