@@ -698,16 +698,10 @@ namespace ISD4003
 			txbuffer = "\u0002X\u0003";
 			txpending = true;
 			VRready = false;
-			// Busy-waits on DoEvents until the timer has sent the X command and seen an OK reply,
-			// for about five seconds (25 ticks) at most. If the board never answers, recording ends
-			// there and the Record button is enabled again.
-			replytimer = 0;
-			while (!(VRready == true) && replytimer < 25)
-				Application.DoEvents();
-			if (VRready == false)
+			// Waits until the timer has sent the X command and seen an OK reply. If the board
+			// never answers, recording ends there and the Record button is enabled again.
+			if (!WaitForOK())
 			{
-				statbuffer = statbuffer + "\r\nNo answer from the board!";
-				txtStatus.Text = statbuffer;
 				btnRecord.Enabled = true;
 				return;
 			}
@@ -744,13 +738,8 @@ namespace ISD4003
 				// earlier R cannot satisfy the wait below.
 				SerialPort1.Write("\u0002S\u0003");
 				VRready = false;
-				replytimer = 0;
-				while (!(VRready == true) && replytimer < 25)
-					Application.DoEvents();
-				if (VRready == false)
+				if (!WaitForOK())
 				{
-					statbuffer = statbuffer + "\r\nNo answer from the board!";
-					txtStatus.Text = statbuffer;
 					btnRecord.Enabled = true;
 					return;
 				}
@@ -787,6 +776,23 @@ namespace ISD4003
 				txpending = false;
 				SerialPort1.Write(txbuffer);
 			}
+		}
+
+		/// <summary>
+		/// Busy-waits on DoEvents until the timer sees an OK reply, for about five seconds (25
+		/// ticks) at most. If none comes, the status box says so and false is returned.
+		/// </summary>
+		private bool WaitForOK()
+		{
+			replytimer = 0;
+			while (!(VRready == true) && replytimer < 25)
+				Application.DoEvents();
+			if (VRready == false)
+			{
+				statbuffer = statbuffer + "\r\nNo answer from the board!";
+				txtStatus.Text = statbuffer;
+			}
+			return VRready;
 		}
 
 		private void btnPlay_Click(object sender, System.EventArgs e)
@@ -840,15 +846,8 @@ namespace ISD4003
 					Application.DoEvents();
 				SerialPort1.Write("\u0002S\u0003");
 				VRready = false;
-				replytimer = 0;
-				while (!(VRready == true) && replytimer < 25)
-					Application.DoEvents();
-				if (VRready == false)
-				{
-					statbuffer = statbuffer + "\r\nNo answer from the board!";
-					txtStatus.Text = statbuffer;
+				if (!WaitForOK())
 					return;
-				}
 				statbuffer = statbuffer + "\r\nDone!";
 				txtStatus.Text = statbuffer;
 			}
